@@ -1,0 +1,7 @@
+using System;
+
+namespace Assets.Scripts.Controllers{
+	public interface IDestroyable {
+		event Action onDestroy;
+	}
+}

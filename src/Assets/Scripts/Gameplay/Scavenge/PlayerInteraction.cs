@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Gameplay.Scavenge{
+	public class PlayerInteraction : MonoBehaviour {
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PauseMenuControl : MonoBehaviour
+{
+	public bool Paused { get; private set; }
+
+	public void TogglePause() {
+		Paused = !Paused;
+	}
+}

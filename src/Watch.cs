@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Watch : MonoBehaviour
+{
+	public bool Sandboxed { get; set; }
+}
