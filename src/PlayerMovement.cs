@@ -260,12 +260,12 @@ public class PlayerMovement : MonoBehaviour
 	}
 
 	private bool IsSmokeTrailActive() {
-		return _currentRunTrail1GameObject.activeSelf || _currentRunTrail2GameObject.activeSelf;
+		return _currentRunTrail1.isPlaying || _currentRunTrail2.isPlaying;
 	}
 
 	/// <summary>
 	/// Activation also enables the trail objects. Deactivation only stops emission and leaves the
-	/// objects active, so IsSmokeTrailActive stays true once they have been shown.
+	/// objects active, so the trails fade out.
 	/// </summary>
 	private void ActivateSmokeTrail(bool activate) {
 		if (activate) {
@@ -299,6 +299,17 @@ public class PlayerMovement : MonoBehaviour
 				backgroud.SetPixels(new Color[] { new Color(0.45f, 0.45f, 0.45f, 1f) });
 				backgroud.Apply();
 			} return backgroud; } }
+
+	/// <summary>
+	/// Opens the tuning panel, as the pause menu's tuning button does. The game pauses and the
+	/// event system is disabled, so the game's UI takes no input behind the panel; Close undoes both.
+	/// </summary>
+	public void OpenGUI() {
+		GUIEnable = true;
+		GameFlow.PauseMenuControl.TogglePause();
+		eventSystem = EventSystem.current;
+		if (eventSystem) eventSystem.enabled = false;
+	}
 
 	public void OnGUI() {
 		if (GUIEnable){
@@ -338,9 +349,9 @@ public class PlayerMovement : MonoBehaviour
 			GUILayout.EndHorizontal();
 			GUILayout.EndVertical();
 			_cam.fieldOfView = fieldOfView;
-			// The vector from the camera is doubled and then clamped, so the camera is pushed out
+			// The vector to the camera is doubled and then clamped, so the camera is pushed out
 			// to exactly cameraDistance unless the doubled gap is shorter.
-			vec = (transform.position - _cam.transform.position) * 2f;
+			vec = (_cam.transform.position - transform.position) * 2f;
 			vec = Vector3.ClampMagnitude(vec, cameraDistance);
 			_cam.transform.position = transform.position + vec;
 			vec = _cam.transform.eulerAngles;
