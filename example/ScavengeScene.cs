@@ -1,7 +1,6 @@
 using Assets.Scripts.Gameplay.Scavenge;
 using Assets.Scripts.Gameplay.Scavenge.Inputs;
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;

@@ -41,7 +41,7 @@ namespace UnityEngine {
 
 		/// <summary>A critically damped spring, solved exactly over the step.</summary>
 		public static float SmoothDamp(float current, float target, ref float velocity, float smoothTime, float deltaTime) {
-			float omega = 2f / smoothTime, offset = current - target;
+			float omega = 2f / Math.Max(0.0001f, smoothTime), offset = current - target;
 			float decay = (float)Math.Exp(-omega * deltaTime), push = (velocity + omega * offset) * deltaTime;
 			velocity = (velocity - omega * push) * decay;
 			return target + (offset + push) * decay;
