@@ -203,6 +203,7 @@ public class PlayerMovement : MonoBehaviour
 	}
 
 	void DoMove() {
+		bool stepped = false;
 		if (CurrentDirection.SqrMagnitude() > .1f) {
 			if (!animator.GetBool("grabbing") && !animator.GetBool("dropping")) {
 				//Is not limited
@@ -217,6 +218,7 @@ public class PlayerMovement : MonoBehaviour
 				animator.SetBool("running", true);
 				//Main steps
 				characterController.SimpleMove(CurrentDirection.y * Speed.y * transform.forward + CurrentDirection.x * Speed.x * transform.right); //Including Time.DeltaTime
+				stepped = true;
 
 			}
 		}
@@ -225,10 +227,9 @@ public class PlayerMovement : MonoBehaviour
 			StopMovement(false, false);
 			Speed = MainSpeed;
 		}
-		// A second SimpleMove in the same frame applies gravity even when there is no input. A
-		// CharacterController keeps only the last SimpleMove call's horizontal motion per frame,
-		// so this downward call may override the step above.
-		characterController.SimpleMove(Vector3.down);
+		// Without a step this frame, SimpleMove still applies gravity. A CharacterController keeps
+		// only the last SimpleMove call's horizontal motion per frame, so it is not called after a step.
+		if (!stepped) characterController.SimpleMove(Vector3.down);
 		// Angles are smoothed as plain floats without wrapping. TargetRotation can grow past 360,
 		// and CurrentRotation follows it the long way.
 		CurrentRotation = Mathf.SmoothDamp(CurrentRotation, TargetRotation, ref rotationVelocity, rotationSmoothTime);

@@ -103,9 +103,16 @@ namespace UnityEngine {
 	}
 
 	public class CharacterController : Collider {
-		/// <summary>Moves by the horizontal speed over this frame; the y part is ignored.</summary>
+		private float moveTime = -1f;
+		private Vector3 step;
+
+		/// <summary>Moves by the horizontal speed over this frame; the y part is ignored. A later
+		/// call in the same frame takes the place of the earlier one.</summary>
 		public void SimpleMove(Vector3 speed) {
-			transform.position += new Vector3(speed.x, 0, speed.z) * Time.deltaTime;
+			if (moveTime == Time.time) transform.position -= step;
+			moveTime = Time.time;
+			step = new Vector3(speed.x, 0, speed.z) * Time.deltaTime;
+			transform.position += step;
 		}
 	}
 
