@@ -106,8 +106,7 @@ public class PlayerMovement : MonoBehaviour
 		MainSpeed = new Vector2(_sideMoveSpeed, _backMoveSpeed);
 		RunSpeed = new Vector2(_sideMoveSpeed, _forwardMoveSpeed);
 		//Init rotation
-		Vector3 currentRotation = transform.eulerAngles;
-		TargetRotation = CurrentRotation = currentRotation.y;
+		TargetRotation = CurrentRotation = transform.eulerAngles.y;
 		// The joystick gain is one eighth of the rotation sensitivity, so a sensitivity of 2 gives
 		// 0.25 per drag unit.
 		joysticSensitivity = Settings.Data.ControlModeRotationSensitivity / 8f;
@@ -167,14 +166,12 @@ public class PlayerMovement : MonoBehaviour
 				return;
 			}
 
-			float power = _pushPower;
-			rb.AddForce(hit.moveDirection * power, ForceMode.Impulse);
+			rb.AddForce(hit.moveDirection * _pushPower, ForceMode.Impulse);
 
 			if (_collisionEffect != null && _nextCollisionEffectTime <= Time.time) {
 				// Range(0, 100) yields 0 to 99, so a chance of 100 always plays the effect and 0
 				// never does.
-				int randNum = UnityEngine.Random.Range(0, 100);
-				if (randNum < _chanceToCollideWithEffect) {
+				if (UnityEngine.Random.Range(0, 100) < _chanceToCollideWithEffect) {
 					// The timeout starts only when the effect actually plays. A failed roll leaves
 					// the next hit free to try again.
 					_nextCollisionEffectTime = Time.time + _collisionEffectTimeout;
